@@ -110,6 +110,7 @@ namespace MyDownloader.DlsMaps.UI
 						// entries overwrite each other's Items before ToString is read.
 						CmdOptions.Instance.Items = new List<string>{item.LocalFile};
 						CmdOptions.Instance.TargetPath = Settings.Default.MapFolder;
+						CmdOptions.Instance.Action = "registration";
 						
 						using (var process = new System.Diagnostics.Process())
 						{
@@ -179,9 +180,7 @@ namespace MyDownloader.DlsMaps.UI
 					else
 					{
 						CmdOptions.Instance.Items = new List<string>{item.Name};
-						// Action is set here but never reset. Registration does not set Action, so
-						// after one deregistration a later elevated registration reuses
-						// "deregistration" unless CmdOptions clears it.
+						// StartRegistration sets Action back to "registration".
 						CmdOptions.Instance.Action = "deregistration";
 						
 						using (var process = new System.Diagnostics.Process())
@@ -552,14 +551,15 @@ namespace MyDownloader.DlsMaps.UI
 		void button1_Click(object sender, EventArgs e)
 		{
 			var file = item.File;
-			bool backup=true;
 			var downloadFolder = Settings.Default.DownloadFolder;
 			string filename = Path.Combine(downloadFolder, file);
-			// The 2 is passed straight to DownloadManager.Add, and backup is passed as true.
-			var downloader = DownloadManager.Instance.Add(item.ResourceLocation, item.Mirrors, filename, 2, backup);
+			// The 2 is passed straight to DownloadManager.Add. The download is started only once
+			// this control listens to it, so a download that ends at once is not missed.
+			var downloader = DownloadManager.Instance.Add(item.ResourceLocation, item.Mirrors, filename, 2, false);
 			item.Downloader = downloader;
 			item.SetDownloadMapStateEnumFromDownloaderState();
 			downloader.StateChanged += DownloaderStateChanged;
+			downloader.Start();
 			
 			SetControl();
 		}
