@@ -29,10 +29,11 @@ namespace MyDownloader.DlsMaps.UI
 		Timer tmrRefresh;
 		ToolTip pauseTt;
 		ToolTip continueTt;
+		ToolTip registeredTooltip;
 	
 		/// <summary>
 		/// The shared timer and the item's downloader both hold this handler after construction.
-		/// Nothing shown detaches them, so they keep this control reachable after it is removed.
+		/// Dispose detaches them, so a disposed control is no longer kept reachable.
 		/// </summary>
 		public MapItemUC(DlsNgIndexItem item, Timer tmrRefresh)
 		{
@@ -51,6 +52,7 @@ namespace MyDownloader.DlsMaps.UI
 			
 			pauseTt = new ToolTip();
 			continueTt = new ToolTip();
+			registeredTooltip = new ToolTip();
 			ToolTip removeTt = new ToolTip();
 			removeTt.SetToolTip(removeBox, ResourceCore.btn_remove);
 			pauseTt.SetToolTip(pauseButton, ResourceCore.btn_pause);
@@ -106,35 +108,39 @@ namespace MyDownloader.DlsMaps.UI
 					}
 					else
 					{
-						// CmdOptions is a shared singleton. Concurrent registrations from several
-						// entries overwrite each other's Items before ToString is read.
-						CmdOptions.Instance.Items = new List<string>{item.LocalFile};
-						CmdOptions.Instance.TargetPath = Settings.Default.MapFolder;
-						CmdOptions.Instance.Action = "registration";
-						
-						using (var process = new System.Diagnostics.Process())
+						// CmdOptions is a shared singleton, so concurrent registrations from several
+						// entries take turns with it until their process has ended.
+						lock (CmdOptions.Instance)
 						{
-							process.EnableRaisingEvents = false;
-							process.StartInfo.RedirectStandardError =false;
-							process.StartInfo.RedirectStandardOutput = false;
-							process.StartInfo.UseShellExecute = true;
-							process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-							process.StartInfo.CreateNoWindow = true;
-							var mr = new MapRegister();
-							// EscapedCodeBase is turned into a Uri to get a local file path. This
-							// handles spaces and other escaped characters in the install folder.
-							process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
-							process.StartInfo.Arguments=CmdOptions.Instance.ToString();
-							process.StartInfo.Verb="runas";
-							process.Start();
-						    // Blocks this worker until the elevated process exits, so the
-						    // completion handler reads the registry only after it has finished.
-						    process.WaitForExit();
+							CmdOptions.Instance.Items = new List<string>{item.LocalFile};
+							CmdOptions.Instance.TargetPath = Settings.Default.MapFolder;
+							CmdOptions.Instance.Action = "registration";
+						
+							using (var process = new System.Diagnostics.Process())
+							{
+								process.EnableRaisingEvents = false;
+								process.StartInfo.RedirectStandardError =false;
+								process.StartInfo.RedirectStandardOutput = false;
+								process.StartInfo.UseShellExecute = true;
+								process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+								process.StartInfo.CreateNoWindow = true;
+								var mr = new MapRegister();
+								// EscapedCodeBase is turned into a Uri to get a local file path. This
+								// handles spaces and other escaped characters in the install folder.
+								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
+								process.StartInfo.Arguments=CmdOptions.Instance.ToString();
+								process.StartInfo.Verb="runas";
+								process.Start();
+							    // Blocks this worker until the elevated process exits, so the
+							    // completion handler reads the registry only after it has finished.
+							    process.WaitForExit();
+							}
 						}
 					}
 					
 					// Only set when no exception was thrown. A cancelled elevation prompt throws
-					// from Start and lands in the catch, so the state is then left as it was.
+					// from Start and lands in the catch, so the completion handler then resets
+					// the state from the file and the user can try again.
 					result =true;
 				}
 				catch(Exception ex)
@@ -153,6 +159,11 @@ namespace MyDownloader.DlsMaps.UI
 					
 					item.SetRegistrationMapState(registrationExist);
 					
+					SetControl();
+				}
+				else
+				{
+					item.SetRegistrationMapState(false);
 					SetControl();
 				}
 				
@@ -179,24 +190,27 @@ namespace MyDownloader.DlsMaps.UI
 					}
 					else
 					{
-						CmdOptions.Instance.Items = new List<string>{item.Name};
-						// StartRegistration sets Action back to "registration".
-						CmdOptions.Instance.Action = "deregistration";
-						
-						using (var process = new System.Diagnostics.Process())
+						lock (CmdOptions.Instance)
 						{
-							process.EnableRaisingEvents = false;
-							process.StartInfo.RedirectStandardError =false;
-							process.StartInfo.RedirectStandardOutput = false;
-							process.StartInfo.UseShellExecute = true;
-							process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
-							process.StartInfo.CreateNoWindow = true;
-							var mr = new MapRegister();
-							process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
-							process.StartInfo.Arguments=CmdOptions.Instance.ToString();
-							process.StartInfo.Verb="runas";
-							process.Start();
-						    process.WaitForExit();
+							CmdOptions.Instance.Items = new List<string>{item.Name};
+							// StartRegistration sets Action back to "registration".
+							CmdOptions.Instance.Action = "deregistration";
+						
+							using (var process = new System.Diagnostics.Process())
+							{
+								process.EnableRaisingEvents = false;
+								process.StartInfo.RedirectStandardError =false;
+								process.StartInfo.RedirectStandardOutput = false;
+								process.StartInfo.UseShellExecute = true;
+								process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+								process.StartInfo.CreateNoWindow = true;
+								var mr = new MapRegister();
+								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
+								process.StartInfo.Arguments=CmdOptions.Instance.ToString();
+								process.StartInfo.Verb="runas";
+								process.Start();
+							    process.WaitForExit();
+							}
 						}
 						
 					}
@@ -523,9 +537,7 @@ namespace MyDownloader.DlsMaps.UI
 			{
 				registeredPictureBox.Image=MyDownloader.DlsMaps.Properties.Resources.circle_red;
 			}
-			// A new ToolTip is created on every refresh, and refreshes happen on each state
-			// change.
-			ToolTip registeredTooltip = new ToolTip();
+			// One ToolTip, made with the control, gets the new text on every refresh.
 			registeredTooltip.SetToolTip(registeredPictureBox,item.RegistrationMapStateLocal);
 			
 			SetProgress();
@@ -707,6 +719,7 @@ namespace MyDownloader.DlsMaps.UI
 					// The entry is detached from the manager so it no longer drives this control.
 					// It can be downloaded again with a new downloader.
 					DownloadManager.Instance.RemoveDownload(item.Downloader);
+					item.Downloader.StateChanged -= DownloaderStateChanged;
 					item.Downloader=null;
 				}
 				SetControl();
@@ -747,6 +760,9 @@ namespace MyDownloader.DlsMaps.UI
 				if (components != null) {
 					components.Dispose();
 				}
+				tmrRefresh.Tick -= tmrRefresh_Tick;
+				if (item.Downloader != null)
+					item.Downloader.StateChanged -= DownloaderStateChanged;
 			}
 			
 			base.Dispose(disposing);
