@@ -374,11 +374,11 @@ namespace MyDownloader.DlsMaps.UI
 			}
 			else
 			{
-				SetProgressControls(s);
+				SetProgressStringControls(s);
 			}
 		}
 		
-		void SetProgressControls(string s)
+		void SetProgressStringControls(string s)
 		{
 			if(progressLabel==null||progressLabel.IsDisposed)
 				return;
@@ -560,7 +560,7 @@ namespace MyDownloader.DlsMaps.UI
 		
 		
 		//button Download
-		void button1_Click(object sender, EventArgs e)
+		void downloadButton_Click(object sender, EventArgs e)
 		{
 			var file = item.File;
 			var downloadFolder = Settings.Default.DownloadFolder;
@@ -656,7 +656,7 @@ namespace MyDownloader.DlsMaps.UI
 		
 		
 		//button pause continue
-		void pauseButton_Click_1(object sender, EventArgs e)
+		void pauseButton_Click(object sender, EventArgs e)
 		{
 			// Entries without a downloader ignore pause clicks.
 			if(item   == null || item.Downloader == null)
@@ -829,7 +829,7 @@ namespace MyDownloader.DlsMaps.UI
 			this.downloadButton.TabIndex = 1;
 			this.downloadButton.Text = "Download and Registration";
 			this.downloadButton.UseVisualStyleBackColor = true;
-			this.downloadButton.Click += new System.EventHandler(this.button1_Click);
+			this.downloadButton.Click += new System.EventHandler(this.downloadButton_Click);
 			// 
 			// flowLayoutPanel1
 			// 
@@ -971,7 +971,7 @@ namespace MyDownloader.DlsMaps.UI
 			this.pauseButton.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
 			this.pauseButton.TabIndex = 3;
 			this.pauseButton.TabStop = false;
-			this.pauseButton.Click += new System.EventHandler(this.pauseButton_Click_1);
+			this.pauseButton.Click += new System.EventHandler(this.pauseButton_Click);
 			// 
 			// removeBox
 			// 
