@@ -22,7 +22,7 @@ namespace MyDownloader.DlsMaps
 		public DlsNgIndexItem(string name, string description, string size, string file, string url, string md5)
 		{
 			Name = name;
-			LocalizedDecs = description;
+			LocalizedDesc = description;
 			Size = size;
 			File = file;
 			ResourceLocation = ResourceLocation.FromURL(url);
@@ -32,7 +32,7 @@ namespace MyDownloader.DlsMaps
 		}
 		
 		public string Name { get; private set; }
-		public string LocalizedDecs { get; private set; }
+		public string LocalizedDesc { get; private set; }
 		public string Size { get; private set; }
 		public string File { get; private set; }
 		public ResourceLocation ResourceLocation { get; private set; }

@@ -445,10 +445,10 @@ namespace MyDownloader.DlsMaps.UI
 		void InitControl()
 		{
 			nameLabel.Text = item.Name;
-			descLabel.Text = item.LocalizedDecs;
+			descLabel.Text = item.LocalizedDesc;
 			sizeLabel.Text = item.Size;
 			
-			dowloadStateLabel.Text = item.DownloadMapState.ToString();
+			downloadStateLabel.Text = item.DownloadMapState.ToString();
 			registrationStateLabel.Text = item.RegistrationMapState.ToString();
 			checksumStateLabel.Text = item.ChecksumState.ToString();
 			
@@ -733,7 +733,7 @@ namespace MyDownloader.DlsMaps.UI
 		private Button downloadButton;
 		private FlowLayoutPanel flowLayoutPanel1;
 		private Label descLabel;
-		private Label dowloadStateLabel;
+		private Label downloadStateLabel;
 		private Label registrationStateLabel;
 		private Button registrationButton;
 		private Label checksumStateLabel;
@@ -788,7 +788,7 @@ namespace MyDownloader.DlsMaps.UI
 			this.sizeLabel = new System.Windows.Forms.Label();
 			this.flowLayoutPanel3 = new System.Windows.Forms.FlowLayoutPanel();
 			this.stateLabel = new System.Windows.Forms.Label();
-			this.dowloadStateLabel = new System.Windows.Forms.Label();
+			this.downloadStateLabel = new System.Windows.Forms.Label();
 			this.checksumStateLabel = new System.Windows.Forms.Label();
 			this.registrationStateLabel = new System.Windows.Forms.Label();
 			this.ProgressPanel = new System.Windows.Forms.FlowLayoutPanel();
@@ -896,7 +896,7 @@ namespace MyDownloader.DlsMaps.UI
 			this.flowLayoutPanel3.AutoSize = true;
 			this.flowLayoutPanel3.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.flowLayoutPanel3.Controls.Add(this.stateLabel);
-			this.flowLayoutPanel3.Controls.Add(this.dowloadStateLabel);
+			this.flowLayoutPanel3.Controls.Add(this.downloadStateLabel);
 			this.flowLayoutPanel3.Controls.Add(this.checksumStateLabel);
 			this.flowLayoutPanel3.Controls.Add(this.registrationStateLabel);
 			this.flowLayoutPanel3.Location = new System.Drawing.Point(3, 27);
@@ -914,14 +914,14 @@ namespace MyDownloader.DlsMaps.UI
 			this.stateLabel.TabIndex = 0;
 			this.stateLabel.Text = "State:";
 			// 
-			// dowloadStateLabel
+			// downloadStateLabel
 			// 
-			this.dowloadStateLabel.AutoSize = true;
-			this.dowloadStateLabel.Location = new System.Drawing.Point(44, 0);
-			this.dowloadStateLabel.Name = "dowloadStateLabel";
-			this.dowloadStateLabel.Size = new System.Drawing.Size(80, 13);
-			this.dowloadStateLabel.TabIndex = 3;
-			this.dowloadStateLabel.Text = "DownloadState";
+			this.downloadStateLabel.AutoSize = true;
+			this.downloadStateLabel.Location = new System.Drawing.Point(44, 0);
+			this.downloadStateLabel.Name = "downloadStateLabel";
+			this.downloadStateLabel.Size = new System.Drawing.Size(80, 13);
+			this.downloadStateLabel.TabIndex = 3;
+			this.downloadStateLabel.Text = "DownloadState";
 			// 
 			// checksumStateLabel
 			// 
