@@ -124,10 +124,9 @@ namespace MyDownloader.DlsMaps.UI
 								process.StartInfo.UseShellExecute = true;
 								process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 								process.StartInfo.CreateNoWindow = true;
-								var mr = new MapRegister();
 								// EscapedCodeBase is turned into a Uri to get a local file path. This
 								// handles spaces and other escaped characters in the install folder.
-								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
+								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly(typeof(MapRegister)).EscapedCodeBase).LocalPath;
 								process.StartInfo.Arguments=CmdOptions.Instance.ToString();
 								process.StartInfo.Verb="runas";
 								process.Start();
@@ -153,9 +152,8 @@ namespace MyDownloader.DlsMaps.UI
 			bw.RunWorkerCompleted += delegate(object o, RunWorkerCompletedEventArgs ea) {
 				if(result)
 				{
-					string path="";
-					bool registrationExist=false;
-					registrationExist = MapRegister.CheckRegistrationExists(item.Name, out path);
+					string path;
+					bool registrationExist = MapRegister.CheckRegistrationExists(item.Name, out path);
 					
 					item.SetRegistrationMapState(registrationExist);
 					
@@ -204,8 +202,7 @@ namespace MyDownloader.DlsMaps.UI
 								process.StartInfo.UseShellExecute = true;
 								process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
 								process.StartInfo.CreateNoWindow = true;
-								var mr = new MapRegister();
-								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly((mr.GetType())).EscapedCodeBase).LocalPath;
+								process.StartInfo.FileName = new Uri(System.Reflection.Assembly.GetAssembly(typeof(MapRegister)).EscapedCodeBase).LocalPath;
 								process.StartInfo.Arguments=CmdOptions.Instance.ToString();
 								process.StartInfo.Verb="runas";
 								process.Start();
@@ -225,9 +222,8 @@ namespace MyDownloader.DlsMaps.UI
 			bw.RunWorkerCompleted += delegate(object o, RunWorkerCompletedEventArgs ea) {
 				if(result)
 				{
-					string path="";
-					bool registrationExist=false;
-					registrationExist = MapRegister.CheckRegistrationExists(item.Name, out path);
+					string path;
+					bool registrationExist = MapRegister.CheckRegistrationExists(item.Name, out path);
 					
 					item.SetRegistrationMapState(registrationExist);
 					
