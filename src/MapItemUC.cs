@@ -68,14 +68,14 @@ namespace MyDownloader.DlsMaps.UI
 		{
 			// The disposed check is repeated after building the delegate because the control may
 			// be disposed between the first check and Invoke. Invoke on a disposed control throws.
-			if(this==null||this.IsDisposed||flowLayoutPanel1==null||flowLayoutPanel1.IsDisposed)
+			if(this.IsDisposed||flowLayoutPanel1==null||flowLayoutPanel1.IsDisposed)
 				return;
 			
 			if (flowLayoutPanel1.InvokeRequired)
 			{
 				var d = new SetControlDelegate(SetControl);
 				
-				if(this==null||this.IsDisposed||flowLayoutPanel1==null||flowLayoutPanel1.IsDisposed)
+				if(this.IsDisposed||flowLayoutPanel1==null||flowLayoutPanel1.IsDisposed)
 					return;
 				
 				flowLayoutPanel1.Invoke(d);
@@ -240,14 +240,14 @@ namespace MyDownloader.DlsMaps.UI
 		/// </summary>
 		void DoRegistration()
 		{
-			if(this==null||this.IsDisposed)
+			if(this.IsDisposed)
 				return;
 			
 			if (this.InvokeRequired)
 			{
 				var d = new RegistrationDelegate(DoRegistration);
 				
-				if(this==null||this.IsDisposed)
+				if(this.IsDisposed)
 					return;
 				
 				this.Invoke(d);
@@ -264,14 +264,14 @@ namespace MyDownloader.DlsMaps.UI
 		void DoDeregistration()
 		{
 				
-			if(this==null||this.IsDisposed)
+			if(this.IsDisposed)
 				return;
 			
 			if (this.InvokeRequired)
 			{
 				var d = new DeregistrationDelegate(DoDeregistration);
 				
-				if(this==null||this.IsDisposed)
+				if(this.IsDisposed)
 					return;
 				
 				this.Invoke(d);
@@ -294,14 +294,14 @@ namespace MyDownloader.DlsMaps.UI
 		delegate void SetProgressDelegate();
 		void SetProgress()
 		{
-			if(this==null||this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
+			if(this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
 				return;
 			
 			if (downloadProgressBar.InvokeRequired)
 			{
 				var d = new SetProgressDelegate(SetProgress);
 				
-				if(this==null||this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
+				if(this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
 					return;
 				
 				downloadProgressBar.Invoke(d);
@@ -325,9 +325,7 @@ namespace MyDownloader.DlsMaps.UI
 			{
 			if (item.Downloader != null)
 			{
-				// The inner null test is redundant because the enclosing if already guarantees a
-				// downloader.
-				progressValue = item.Downloader!= null ? item.Downloader.Progress : 0;
+				progressValue = item.Downloader.Progress;
 				stateDescription = DownloaderStateHelper.GetEnumLocalized(item.Downloader.State);
 			}
 			}
@@ -352,7 +350,7 @@ namespace MyDownloader.DlsMaps.UI
 		delegate void SetProgressStringDelegate(string s);
 		void SetProgressString(string s)
 		{
-			if(this==null||this.IsDisposed||progressLabel==null||progressLabel.IsDisposed)
+			if(this.IsDisposed||progressLabel==null||progressLabel.IsDisposed)
 				return;
 			
 			if (progressLabel.InvokeRequired)
@@ -361,7 +359,7 @@ namespace MyDownloader.DlsMaps.UI
 				
 				// This re-check tests downloadProgressBar rather than progressLabel. The two are
 				// disposed together with the control, so the outcome matches in practice.
-				if(this==null||this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
+				if(this.IsDisposed||downloadProgressBar==null||downloadProgressBar.IsDisposed)
 					return;
 				
 				progressLabel.Invoke(d, new object[] {
@@ -391,14 +389,14 @@ namespace MyDownloader.DlsMaps.UI
 		delegate void SetPauseImageDelegate(PauseButtonState pause);
 		void SetPauseImage(PauseButtonState pause)
 		{
-			if(this==null||this.IsDisposed||pauseButton==null||pauseButton.IsDisposed)
+			if(this.IsDisposed||pauseButton==null||pauseButton.IsDisposed)
 				return;
 			
 			if (pauseButton.InvokeRequired)
 			{
 				var d = new SetPauseImageDelegate(SetPauseImage);
 				
-				if(this==null||this.IsDisposed||pauseButton==null||pauseButton.IsDisposed)
+				if(this.IsDisposed||pauseButton==null||pauseButton.IsDisposed)
 					return;
 				
 				pauseButton.Invoke(d, new object[]{pause});
